@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using VALMEBEX.Client.Model;
-using VALMEBEX.Client.ViewModel;
 
 namespace VALMEBEX.Client.Helpers
 {
