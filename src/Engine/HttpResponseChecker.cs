@@ -130,7 +130,8 @@ namespace VALMEBEX.Client.Engine
 							return new ResponseStatus { Code = HttpStatusCode.OK };
 						}
 					}
-					catch (System.IO.FileNotFoundException)
+					// The missing file arrives wrapped in web exceptions, so the innermost one is tested.
+					catch (WebException e) when (e.GetBaseException() is System.IO.FileNotFoundException)
 					{
 						return new ResponseStatus { Code = HttpStatusCode.NotFound };
 					}

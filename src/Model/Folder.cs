@@ -13,27 +13,43 @@ namespace VALMEBEX.Client.Model
 		public Folder(Adapters.BookmarksStorage storage)
 			: base(storage)
 		{
-			var collection = new ObservableCollection<BookmarkItem>();
+			var collection = new ChildCollection();
 			collection.CollectionChanged += OnChildrenChanged;
 			Children = collection;
 		}
 
 		private void OnChildrenChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if (e.Action == NotifyCollectionChangedAction.Add)
+			// A replaced item is released before its replacement is taken, so an item put back in
+			// its own place keeps this folder as Parent.
+			if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
+			{
+				foreach (BookmarkItem item in e.OldItems)
+				{
+					item.Parent = null;
+				}
+			}
+			if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
 			{
 				foreach (BookmarkItem item in e.NewItems)
 				{
 					item.Parent = this;
 				}
 			}
-			// Replace and Reset are not handled, so Parent is not updated for those actions.
-			if (e.Action == NotifyCollectionChangedAction.Remove)
+		}
+
+		/// <summary>
+		/// Clear raises Reset without the removed items, so they are released here before they go.
+		/// </summary>
+		private class ChildCollection : ObservableCollection<BookmarkItem>
+		{
+			protected override void ClearItems()
 			{
-				foreach (BookmarkItem item in e.OldItems)
+				foreach (BookmarkItem item in this)
 				{
 					item.Parent = null;
 				}
+				base.ClearItems();
 			}
 		}
 

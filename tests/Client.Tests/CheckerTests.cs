@@ -61,7 +61,7 @@ namespace VALMEBEX.Client.Tests
                 Assert.Equal(ViolationCode.NotFound, codes["missing"]);
                 Assert.Equal(ViolationCode.MovedPermanently, codes["moved"]);
                 Assert.Equal(ViolationCode.InvalidAddress, codes["text"]);
-                Assert.Contains(codes["no file"], new[] { ViolationCode.NotFound, ViolationCode.InvalidAddress });
+                Assert.Equal(ViolationCode.NotFound, codes["no file"]);
                 Assert.Equal(4, codes.Count);
                 Assert.Equal(new[] { "file", "ok" }, result.ValidBookmarks.Select(b => b.Name).OrderBy(n => n));
             }

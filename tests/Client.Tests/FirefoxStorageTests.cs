@@ -32,6 +32,24 @@ namespace VALMEBEX.Client.Tests
         }
 
         [Fact]
+        public void Children_KeepParentsInStepWhenAnItemIsReplacedOrCleared()
+        {
+            CreateFirefoxProfile(FirefoxBookmark(10, 2, 0, "First", "http://example.org/first"));
+            var storage = new FirefoxStorage();
+            var menu = (Folder)storage.GetBookmarks().First();
+            var first = menu.Children.Single();
+            var second = new Bookmark(storage) { Name = "Second" };
+
+            menu.Children[0] = second;
+            Assert.Null(first.Parent);
+            Assert.Equal(@"Root\Menu", second.GetLocation());
+            menu.Children[0] = second;
+            Assert.Same(menu, second.Parent);
+            menu.Children.Clear();
+            Assert.Null(second.Parent);
+        }
+
+        [Fact]
         public void Apply_DeletesOnlyTheBookmarksMarkedDeleted()
         {
             var places = CreateFirefoxProfile(
