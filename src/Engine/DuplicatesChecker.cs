@@ -40,7 +40,7 @@ namespace VALMEBEX.Client.Engine
 			result.ValidBookmarks.AddRange(validByName.Intersect(validByUrl));
 		}
 
-		private void PopulateFromMap(ValidationResult result, List<Bookmark> validBookmarks, Dictionary<string, List<Bookmark>> map, ViolationCode code, Func<Bookmark, string> nessageBuilder)
+		private void PopulateFromMap(ValidationResult result, List<Bookmark> validBookmarks, Dictionary<string, List<Bookmark>> map, ViolationCode code, Func<Bookmark, string> messageBuilder)
 		{
 			foreach (var entry in map)
 			{
@@ -54,7 +54,7 @@ namespace VALMEBEX.Client.Engine
 					{
 						Code = code,
 						Duplicates = entry.Value,
-						Message = nessageBuilder(entry.Value[0])
+						Message = messageBuilder(entry.Value[0])
 					});
 				}
 			}
