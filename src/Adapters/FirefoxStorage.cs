@@ -77,8 +77,7 @@ namespace VALMEBEX.Client.Adapters
 		{
 			if (BrowserUtils.IsFirefoxInstalled())
 			{
-				var dbPath = Path.Combine(BrowserUtils.GetFirefoxProfilePath(), "places.sqlite");
-				return dbPath;
+				return Path.Combine(BrowserUtils.GetFirefoxProfilePath(), "places.sqlite");
 			}
 			return null;
 		}

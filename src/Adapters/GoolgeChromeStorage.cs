@@ -355,7 +355,7 @@ namespace VALMEBEX.Client.Adapters
 			}
 			if (String.Equals(type, "folder", StringComparison.InvariantCultureIgnoreCase))
 			{
-				var folder = new ChromeFolder(this)
+				return new ChromeFolder(this)
 				{
 					Id = (string)token["id"],
 					Name = (string)token["name"],
@@ -363,8 +363,6 @@ namespace VALMEBEX.Client.Adapters
 					Modified = ParseDate((string)token["date_modified"]),
 					Children = token["children"].Select(CreateBookmarkItem).ToList()
 				};
-
-				return folder;
 			}
 			throw new InvalidChromeBookmarkTypeException(type);
 		}
@@ -389,8 +387,7 @@ namespace VALMEBEX.Client.Adapters
 		{
 			if (rowDate == 0) return null;
 			// rowDate * 10 gives ticks, so 1000000 becomes one second after the base date.
-			var result = baseDate.AddTicks(rowDate * 10);
-			return result;
+			return baseDate.AddTicks(rowDate * 10);
 		}
 	}
 

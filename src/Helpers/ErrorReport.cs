@@ -20,12 +20,11 @@ namespace VALMEBEX.Client.Helpers
 
 		public ErrorInfo GenerateErrorInfo()
 		{
-			var errorInfo = new ErrorInfo
+			return new ErrorInfo
 								{
 									App = AppService.CurrentApp,
 									Message = ToString()
 								};
-			return errorInfo;
 		}
 
 		/// <summary>
